@@ -1,0 +1,7 @@
+namespace sluaAux.proto
+{
+    interface IValueFactory
+    {
+        IFieldValue createValue(EFieldModifier modifier);
+    }
+}
