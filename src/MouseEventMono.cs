@@ -22,6 +22,7 @@ public class MouseEventMono : MonoBehaviour
 		if (isOver && onHover!=null) {
 			onHover(gameObject);		
 		} 
+		if (isOver) RunLuaCallback(1);
 	}
 
 	private void OnDragOver(object draggedObject)
@@ -44,6 +45,7 @@ public class MouseEventMono : MonoBehaviour
 	{
 		if (isPressed) {
 			if(onMouseDown!=null) onMouseDown(gameObject);
+			RunLuaCallback(2);
 		} else {
 			if(onMouseUp!=null) onMouseUp(gameObject);
 		}
@@ -53,6 +55,7 @@ public class MouseEventMono : MonoBehaviour
 	{
 		if (onClick!=null)
 						onClick (gameObject);
+		RunLuaCallback(3);
 	}
 	
 	private string _luaCallbackOnHover;

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HotelHero;
 using LuaInterface;
 using AnyThinkAds.Api;
 using System;
@@ -10,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Utils;
 using sdk;
-using UI.MMO;
 using SLua;
 
 /// <summary>

@@ -1,0 +1,10 @@
+/// <summary>
+/// String building helpers.
+/// </summary>
+public class BetterString
+{
+    public static string Builder(params string[] parts)
+    {
+        return string.Concat(parts);
+    }
+}

@@ -1,0 +1,9 @@
+namespace assetloader
+{
+    /// <summary>
+    /// A load task handed to load callbacks.
+    /// </summary>
+    public class TaskBase
+    {
+    }
+}

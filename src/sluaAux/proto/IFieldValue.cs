@@ -1,0 +1,6 @@
+namespace sluaAux.proto
+{
+    public interface IFieldValue
+    {
+    }
+}
