@@ -126,6 +126,7 @@ end";
         public static void pushValue(IntPtr l, int v) => Lua.FromIntPtr(l).PushInteger(v);
         public static void pushValue(IntPtr l, float v) => Lua.FromIntPtr(l).PushNumber(v);
         public static void pushValue(IntPtr l, object v) => LuaState.PushObject(Lua.FromIntPtr(l), v);
+        public static void pushValue(IntPtr l, UnityEngine.Object v) => LuaState.PushObject(Lua.FromIntPtr(l), v);
 
         public static int error(IntPtr l, Exception e)
         {

@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Plays the engine's part for one test: makes objects, steps frames and destroys what it made.</summary>
-public class Scene : IDisposable
+public class EngineScene : IDisposable
 {
     readonly List<GameObject> made = new List<GameObject>();
 

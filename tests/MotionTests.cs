@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class MotionTests : Scene
+public class MotionTests : EngineScene
 {
     [Fact]
     public void MoveBySpeedMovesPerFrameAndWrapsPastLengthToRestar()
