@@ -73,4 +73,47 @@ public class LuaTests : EngineScene
         Assert.Contains("Image expected", e.Message);
         Assert.Equal(7.0, Lua.doString("w.perCount = 7 return w.perCount"));
     }
+
+    [Fact]
+    public void UIManagerCallsLuaMethodsWithTheTableAsSelf()
+    {
+        Lua.doString(@"
+            AdManager = { got = nil }
+            function AdManager:TopOnCallBack(text) self.got = text end
+            BattleMainWin = {}
+            function BattleMainWin:AudioUpdateComplete(go) self.go = go end");
+        UI.Controller.UIManager.CallLuaFuncParam("AdManager:TopOnCallBack", "{\"func\":\"onLoaded\"}");
+        Assert.Equal("{\"func\":\"onLoaded\"}", Lua.doString("return AdManager.got"));
+        var bubble = Make("bubble");
+        UI.Controller.UIManager.CallLuaFuncCall("BattleMainWin:AudioUpdateComplete", bubble);
+        Assert.Same(bubble, Lua.doString("return BattleMainWin.go"));
+    }
+
+    [Fact]
+    public void MouseEventMonoRunsLuaHandlersAndItsDelegates()
+    {
+        var button = Make("button").AddComponent<MouseEventMono>();
+        Lua.doString("events = {} function OnMouse(go) events[#events + 1] = go end");
+        var fired = new System.Collections.Generic.List<string>();
+        button.onHover = go => fired.Add("hover");
+        button.onMouseDown = go => fired.Add("down");
+        button.onMouseUp = go => fired.Add("up");
+        button.onClick = go => fired.Add("click");
+        button.onDragOver = (dragged, to) => fired.Add("over " + dragged.name);
+        button.onDragEnd = go => fired.Add("end");
+        for (int type = 1; type <= 3; type++) button.RegisterLuaHandler(type, "OnMouse");
+        button.gameObject.SendMessage("OnHover", true);
+        button.gameObject.SendMessage("OnHover", false);
+        button.gameObject.SendMessage("OnPress", true);
+        button.gameObject.SendMessage("OnPress", false);
+        button.gameObject.SendMessage("OnClick");
+        button.gameObject.SendMessage("OnDragOver", Make("card"));
+        button.gameObject.SendMessage("OnDragEnd");
+        Assert.Equal(3.0, Lua.doString("return #events"));
+        Assert.Same(button.gameObject, Lua.doString("return events[3]"));
+        Assert.Equal(new[] { "hover", "down", "up", "click", "over card", "end" }, fired);
+        button.RegisterLuaHandler(3, "");
+        button.gameObject.SendMessage("OnClick");
+        Assert.Equal(3.0, Lua.doString("return #events"));
+    }
 }
