@@ -36,7 +36,7 @@ public class EngineScene : IDisposable
     public static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
         Assert.True(Vector3.Distance(expected, actual) <= tolerance, $"expected {expected}, got {actual}");
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         foreach (var go in made) UnityEngine.Object.Destroy(go);
         Engine.Step(0);
