@@ -151,11 +151,7 @@ namespace UnityEngine
     public class Collider2D : Behaviour { }
     public class BoxCollider2D : Collider2D { }
 
-    public class Collision2D
-    {
-        public Collider2D collider;
-        public GameObject gameObject => collider ? collider.gameObject : null;
-    }
+    public class Collision2D { }
 
     public static class RectTransformUtility
     {
@@ -206,9 +202,8 @@ namespace UnityEngine
 
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
         public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() => completed?.Invoke(this);
     }
 
     public class AssetBundleCreateRequest : AsyncOperation

@@ -300,7 +300,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }
@@ -321,7 +320,6 @@ namespace UnityEngine
         public static float Abs(float value) => Math.Abs(value);
         public static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
         public static int RoundToInt(float value) => (int)Math.Round(value, MidpointRounding.ToEven);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
     public struct Vector2

@@ -137,7 +137,7 @@ public class UiTests : EngineScene
         var image = Make("img", null, typeof(Image)).GetComponent<Image>();
         var hl = image.gameObject.AddComponent<HighLightMono>();
         var shared = image.material;
-        Assert.NotSame(shared, new Image().material);
+        Assert.NotSame(shared, Make("plain", null, typeof(Image)).GetComponent<Image>().material);
         hl.ToHighLight(0.5f, 0.2f);
         Step(1, 0.05f);
         Near(0.2f, shared.color.r);
