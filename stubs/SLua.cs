@@ -261,19 +261,10 @@ end";
     /// <summary>Opens a Lua state with the standard libraries and registers every binding class that has a reg method.</summary>
     public class LuaSvr
     {
-        static bool resolverSet;
         public LuaState luaState;
 
         public LuaSvr()
         {
-            if (!resolverSet)
-            {
-                resolverSet = true;
-                // KeraLua ships its own Lua for x86_64; elsewhere the system's Lua 5.4 is used.
-                NativeLibrary.SetDllImportResolver(typeof(Lua).Assembly, (name, assembly, path) =>
-                    name == "lua54" && RuntimeInformation.ProcessArchitecture != Architecture.X64
-                    && NativeLibrary.TryLoad("liblua5.4.so.0", out var handle) ? handle : IntPtr.Zero);
-            }
             luaState = new LuaState();
             foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()))
             {
