@@ -21,9 +21,6 @@ public class FullVideo
     */
     static bool isLoading = false;//true正在加载
     static int loadStartTime = 0;//开始加载的时间
-    /// <summary>
-    /// Never assigned in this class; loadInterstitialAd does not register a listener here.
-    /// </summary>
     static FullVideoCallback callback;
 
     /**
@@ -43,6 +40,11 @@ public class FullVideo
         //记录开始加载时间
         loadStartTime = UtilTools.GetServerTime();
         isLoading = true;
+        if (callback == null)
+        {
+            callback = new FullVideoCallback();
+            ATInterstitialAd.Instance.setListener(callback);
+        }
         Dictionary<string, string> serverExtrasDic = new Dictionary<string, string>();
         // "1" asks for the rewarded video format to be used as the interstitial; Interstitial
         // sends "0".

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using AnyThinkAds.Api;
 using SLua;
@@ -22,6 +23,10 @@ public class AdTests : EngineScene
         TopOnAdManager.isSendGdt = TopOnAdManager.isSendCsj = false;
         sdk.SDKManager.VideoReportUrl = "";
         AndroidJavaClass.Calls.Clear();
+        // Interstitial and full video register their SDK listener on their first load; start each test before either.
+        foreach (var type in new[] { typeof(Interstitial), typeof(FullVideo) })
+            type.GetField("callback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ATInterstitialAd.Instance.listener = null;
     }
 
     static List<JsonElement> Messages()
@@ -145,7 +150,7 @@ public class AdTests : EngineScene
     }
 
     [Fact]
-    public void InterstitialAndFullVideoSendTheirFormatAndSize()
+    public void InterstitialSendsItsFormatAndSize()
     {
         var inter = ATInterstitialAd.Instance;
         TopOnAdManager.initInterAd("i1", "lobby");
@@ -166,11 +171,27 @@ public class AdTests : EngineScene
         var msgs = Messages();
         Message(msgs[0], "onLoaded", 3, "i1");
         Message(msgs[1], "onLoadError", 3, "no network");
+    }
 
+    [Fact]
+    public void FullVideoListensForItsOwnPlacementAndSendsItsFormat()
+    {
+        var inter = ATInterstitialAd.Instance;
         TopOnAdManager.initFullVideo("fv", "");
         TopOnAdManager.loadFullVideo();
         Assert.Equal(new Dictionary<string, string> { { "UseRewardedVideoAsInterstitial", "1" } }, inter.Calls.Last().args[1]);
         Assert.True(TopOnAdManager.isFullVideoLoading());
+        inter.listener.onInterstitialAdLoad("i1");
+        Assert.True(TopOnAdManager.isFullVideoLoading());
+        inter.listener.onInterstitialAdLoad("fv");
+        Assert.False(TopOnAdManager.isFullVideoLoading());
+        inter.listener.onInterstitialAdShow("fv", info);
+        var msgs = Messages();
+        Assert.Equal(2, msgs.Count);
+        Message(msgs[0], "onLoaded", 5, "fv");
+        Message(msgs[1], "onShow", 5, "fv");
+
+        TopOnAdManager.loadFullVideo();
         TopOnAdManager.timeOut = 0;
         Assert.False(TopOnAdManager.isFullVideoLoading());
         inter.Loaded.Add("fv");
