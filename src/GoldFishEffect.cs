@@ -140,6 +140,10 @@ public class GoldFishEffect : MonoBehaviour
         p3 = transform.TransformPoint(endPos);
 
         pathBezier = new PathBezier(p0, p1, p2, p3);
+        V1 = startPos;
+        V2 = param1;
+        V3 = param2;
+        V4 = endPos;
 
         totalTime = time;
         playedTime = 0;

@@ -135,6 +135,30 @@ public class MotionTests : EngineScene
     }
 
     [Fact]
+    public void GoldFishEffectPlayFliesAlongTheGivenPoints()
+    {
+        var parent = Make("parent");
+        var fresh = Make("fresh", parent.transform).AddComponent<GoldFishEffect>();
+        var flown = Make("flown", parent.transform).AddComponent<GoldFishEffect>();
+        flown.play2(new Vector3(-50, -50, 0), new Vector3(-200, 30, 0), 1, 0.2f);
+        Step(10);
+        var finished = new List<GameObject>();
+        Vector3 start = new Vector3(40, 80, 0), end = new Vector3(400, 200, 0), param1 = new Vector3(0, 100, 0), param2 = new Vector3(0, 150, 0);
+        foreach (var coin in new[] { fresh, flown })
+        {
+            coin.onFinish = (go, target, index) => finished.Add(go);
+            coin.play(start, end, param1, param2, 0.3f);
+        }
+        Step(2);
+        foreach (var coin in new[] { fresh, flown })
+            Near(fresh.GetPoint(start, param1, param2, end, 0.1f / 0.3f), coin.transform.localPosition);
+        Step(10);
+        foreach (var coin in new[] { fresh, flown })
+            Near(end, coin.transform.localPosition);
+        Assert.Equal(new[] { fresh.gameObject, flown.gameObject }, finished);
+    }
+
+    [Fact]
     public void FollowMonoTakesTheTargetsLocalOrWorldPosition()
     {
         var parent = Make("parent");
