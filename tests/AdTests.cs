@@ -23,7 +23,7 @@ public class AdTests : EngineScene
         TopOnAdManager.isSendGdt = TopOnAdManager.isSendCsj = false;
         sdk.SDKManager.VideoReportUrl = "";
         AndroidJavaClass.Calls.Clear();
-        // Interstitial and full video register their SDK listener on their first load; start each test before either.
+        // Interstitial and full video register their SDK listener on their first load: each test starts with neither loaded.
         foreach (var type in new[] { typeof(Interstitial), typeof(FullVideo) })
             type.GetField("callback", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ATInterstitialAd.Instance.listener = null;
