@@ -188,6 +188,6 @@ public class FlashLight : MonoBehaviour
         _start = true;
         _count = 0;
         //移动_totalCount圈，加上需要移动的位置
-        _moveCount = _totalCount * perCount + toSel - stSel;
+        _moveCount = _totalCount * perCount + GetPlayIndex(toSel - stSel);
     }
 }

@@ -71,9 +71,8 @@ public class GoldFishEffect : MonoBehaviour
         this.startObject = startGb;
         this.endObject = endGb;
 
-        // InverseTransformVector applies the parent's rotation and scale but not its position.
-        Vector3 startPos = this.gameObject.transform.parent.InverseTransformVector(startGb.transform.position);
-        Vector3 endPos = this.gameObject.transform.parent.InverseTransformVector(endGb.transform.position);
+        Vector3 startPos = this.gameObject.transform.parent.InverseTransformPoint(startGb.transform.position);
+        Vector3 endPos = this.gameObject.transform.parent.InverseTransformPoint(endGb.transform.position);
 
         startPos = new Vector3(startPos.x, startPos.y, 0);
         endPos = new Vector3(endPos.x, endPos.y, 0);
@@ -124,8 +123,8 @@ public class GoldFishEffect : MonoBehaviour
     /// <returns></returns>
     public void play(Vector3 startPos, Vector3 endPos, Vector3 param1, Vector3 param2, float time)
     {
-        startPos = this.gameObject.transform.parent.InverseTransformVector(startPos);
-        endPos = this.gameObject.transform.parent.InverseTransformVector(endPos);
+        startPos = this.gameObject.transform.parent.InverseTransformPoint(startPos);
+        endPos = this.gameObject.transform.parent.InverseTransformPoint(endPos);
 
         Vector3 p0 = startPos;
         Vector3 p1 = param1;
@@ -163,9 +162,8 @@ public class GoldFishEffect : MonoBehaviour
     /// <returns></returns>
     public void play2(Vector3 startPos, Vector3 endPos, int dis, float time)
     {
-        // As in play4, only rotation and scale are removed, not the parent's position.
-        startPos = transform.parent.InverseTransformVector(startPos);
-        endPos = transform.parent.InverseTransformVector(endPos);
+        startPos = transform.parent.InverseTransformPoint(startPos);
+        endPos = transform.parent.InverseTransformPoint(endPos);
 
         if (dis > 0)
             dis = (int)Vector3.Distance(startPos, endPos) / 4;

@@ -4,6 +4,8 @@ using UnityEngine;
 [SLua.CustomLuaClassAttribute]
 public class HelperTools
 {
+    static Font MyFont;
+
     public static int GetStrFontlen(string str)
     {
         int len = 0;
@@ -11,9 +13,12 @@ public class HelperTools
         {
             return len;
         }
-        // A new dynamic OS font at size 18 is created on every call, so widths follow this font
-        // and not any Text component's font. GetStrFontlenByText measures with a Text's own font.
-        Font MyFont = Font.CreateDynamicFontFromOSFont("FZY4JW", 18);
+        // One dynamic OS font at size 18, made on the first call, so widths follow this font and
+        // not any Text component's font. GetStrFontlenByText measures with a Text's own font.
+        if (MyFont == null)
+        {
+            MyFont = Font.CreateDynamicFontFromOSFont("FZY4JW", 18);
+        }
         // Glyphs must be in the font texture before GetCharacterInfo, or the lookup finds nothing
         // and the advance adds 0.
         MyFont.RequestCharactersInTexture(str);
@@ -61,7 +66,7 @@ public class HelperTools
             {
                 return;
             }
-            if (str[i] == '<')
+            if (str[i] == '<' && i + 7 <= str.Length)
             {
                 //判断是否为color
                 string richValue = str.Substring(i, 7);
@@ -95,11 +100,11 @@ public class HelperTools
                                     if (tempStr2.Substring(m, 8).Equals("</color>"))
                                     {
                                         m_count++;
-                                        // The step assumes a seven-character colour value: 15 = 7
-                                        // for "<color=" + 7 for the value + 1 for '>'. For
-                                        // "<color=#ff0000>ab</color>" at i = 0, m = 2 gives 0 + 2
-                                        // + 8 + 15 = 25, which is the full length.
-                                        index = index + m + 8 + i + 15;
+                                        // The step is 7 for "<color=", j + 1 for the value and
+                                        // '>', then m + 8 for the text and "</color>". For
+                                        // "<color=#ff0000>ab</color>" at i = 0, j = 7 and m = 2
+                                        // give 7 + 8 + 2 + 8 = 25, which is the full length.
+                                        index = index + i + 7 + j + 1 + m + 8;
                                         StringRichCount(ref index, _str, ref m_count);
                                         return;
                                     }

@@ -63,6 +63,11 @@ public class HighLightMono : MonoBehaviour {
             }
         }
     }
+    void OnDestroy() {
+        if (tmpMyMat != null) {
+            Destroy(tmpMyMat);
+        }
+    }
     // Update is called once per frame
     void Update() {
         // fStep is only a direction (+1 or -1), and 0 means no fade is running.

@@ -28,7 +28,7 @@ public class ITweenDial : MonoBehaviour
         Sequence mySequence = DOTween.Sequence();
         mySequence.AppendInterval(0.1f);
         //将整个转盘转 7圈
-        Vector3 roteVector3 = new Vector3(0, 0, 60 * (ItemIndex- 1) + 7 * 360 + 1);
+        Vector3 roteVector3 = new Vector3(0, 0, 60 * (ItemIndex- 1) + 7 * 360 + 1 - transform.localEulerAngles.z);
         mySequence.Append(transform.DORotate(roteVector3, 9, RotateMode.LocalAxisAdd)).SetEase(curve);
         mySequence.Play();
     }

@@ -76,7 +76,8 @@ public class MutiCooldownUpdate : UnityEngine.MonoBehaviour {
             actPassTime += UnityEngine.Time.deltaTime;
             // This is the number of seconds the animation removes from the remaining time.
             int timeDiff = end_time - actEndTime;
-            if (actPassTime >= actNeedTime) {
+            // The action also ends once the count it shows reaches zero.
+            if (actPassTime >= actNeedTime || end_time - currentTime - (int)((actPassTime / actNeedTime) * timeDiff) <= 0) {
                 end_time = actEndTime;
                 isDoAction = false;
                 lastTime = end_time - currentTime;
@@ -116,6 +117,7 @@ public class MutiCooldownUpdate : UnityEngine.MonoBehaviour {
             if (OnComplete != null) {
                 OnComplete(this.gameObject, _iParam, _sParam);
             }
+            return;
         } else {
             string timeStr = this.timeStr(lastTime);
             SetText(timeStr);

@@ -147,6 +147,7 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponents<T>() => gameObject.components.Where(c => !c.isDestroyed).OfType<T>().ToArray();
 
         internal override void DestroyNow()
         {
@@ -272,10 +273,10 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point) => N.Vector3.Transform(point.ToNumerics(), WorldMatrix).ToUnity();
 
-        public Vector3 InverseTransformVector(Vector3 vector)
+        public Vector3 InverseTransformPoint(Vector3 point)
         {
             N.Matrix4x4.Invert(WorldMatrix, out var inverse);
-            return N.Vector3.TransformNormal(vector.ToNumerics(), inverse).ToUnity();
+            return N.Vector3.Transform(point.ToNumerics(), inverse).ToUnity();
         }
     }
 
@@ -295,6 +296,7 @@ namespace UnityEngine
         public static float deltaTime;
         public static float time;
         public static float fixedDeltaTime = 0.02f;
+        public static int frameCount => Engine.frame;
     }
 
     public static class Debug

@@ -23,6 +23,8 @@ public class HelperToolsTests : EngineScene
         Assert.Equal(25, red.Length);
         Assert.Equal(1, HelperTools.RemoveStringRich(red));
         Assert.Equal(2, HelperTools.RemoveStringRich("xy" + red + red + "tail of text"));
+        Assert.Equal(2, HelperTools.RemoveStringRich("<color=red>abcd</color><color=red>efgh</color>"));
+        Assert.Equal(0, HelperTools.RemoveStringRich("plain words <b>x</b>"));
         Assert.Equal(0, HelperTools.RemoveStringRich("<color=#ff0000>abcdefghijk"));
         Assert.Equal(0, HelperTools.RemoveStringRich("no tags in here at all"));
     }

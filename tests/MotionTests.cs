@@ -105,9 +105,10 @@ public class MotionTests : EngineScene
     }
 
     [Fact]
-    public void GoldFishEffectEndsOnTheTargetUnderARotatedAndScaledParent()
+    public void GoldFishEffectEndsOnTheTargetUnderAMovedRotatedAndScaledParent()
     {
         var parent = Make("parent");
+        parent.transform.localPosition = new Vector3(30, -20, 0);
         parent.transform.localScale = new Vector3(2, 2, 1);
         parent.transform.localEulerAngles = new Vector3(0, 0, 90);
         var fish = Make("fish", parent.transform).AddComponent<GoldFishEffect>();
@@ -131,6 +132,7 @@ public class MotionTests : EngineScene
 
         fish.play(Vector3.zero, new Vector3(10, 0, 0), Vector3.zero, Vector3.zero, 0.3f);
         Step(10);
+        Near(new Vector3(10, 0, 0), fish.transform.position);
         Assert.Equal(3, finished.Count);
     }
 

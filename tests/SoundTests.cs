@@ -28,11 +28,12 @@ public class SoundTests : EngineScene
         Effect.Play("hit", true);
         var source = Assert.Single(Playing("hit"));
         Assert.Equal((0.4f, true, AudioRolloffMode.Linear, false), (source.volume, source.loop, source.rolloffMode, source.playOnAwake));
-        Step(1, 1.6f);
+        Step(1, 1.8f);
         PellaViaGame_SoundEffect.CloseAudio("hit");
         Assert.Equal(0, source.volume);
         source.volume = 1;
-        Step(1, 0.2f);
+        source.Stop();
+        Step(1, 0.1f);
         PellaViaGame_SoundEffect.CloseAudio("hit");
         Assert.Equal(1, source.volume);
 
@@ -44,6 +45,10 @@ public class SoundTests : EngineScene
         Assert.Single(Playing("hit"));
         Effect.Play("nothing");
         Assert.Single(Sources.Where(s => s.isPlaying));
+        Make("second", null, typeof(PellaViaGame_SoundEffect));
+        Step(1, 0.9f);
+        PellaViaGame_SoundEffect.CloseAudio("hit");
+        Assert.Equal(0, Assert.Single(Playing("hit")).volume);
     }
 
     [Fact]
@@ -58,12 +63,12 @@ public class SoundTests : EngineScene
             Assert.Empty(Playing("boom_hd"));
             Step();
             Assert.Equal(1f, Assert.Single(Playing("boom_hd")).clip.length);
-            var first = Playing("boom_hd")[0];
             Step(1, 1.1f);
+            Effect.Play("boom");
             Effect.Play("boom");
             Assert.Empty(Playing("boom_hd"));
             Step();
-            Assert.Same(first, Assert.Single(Playing("boom_hd")));
+            Assert.Equal(2, Playing("boom_hd").Length);
         }
         finally { ClientDefine.SUF_NAME = ""; }
     }
@@ -107,8 +112,14 @@ public class SoundTests : EngineScene
         Assert.Empty(Sources.Where(s => s.isPlaying));
 
         Effect.Play("hit", true);
-        Object.Destroy(Make("other", null, typeof(PellaViaGame_SoundEffect)));
+        var other = Make("other", null, typeof(PellaViaGame_SoundEffect)).GetComponent<PellaViaGame_SoundEffect>();
+        for (int i = Sources.Length; i >= 0; i--) other.Play("tick");
+        Object.Destroy(other.gameObject);
         Step();
         Assert.Empty(Sources.Where(s => s.isPlaying));
+        Step(40, 0.1f);
+        int total = Sources.Length;
+        for (int i = 0; i <= total; i++) Effect.Play("tick");
+        Assert.Equal((total + 1, total + 1), (Sources.Length, Playing("tick").Length));
     }
 }

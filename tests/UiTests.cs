@@ -42,6 +42,11 @@ public class UiTests : EngineScene
         Assert.True(gaps[14] > gaps[13] && gaps[13] > gaps[12], string.Join(",", gaps));
         Step(100);
         Assert.Equal(1, completed);
+
+        wheel.SetParam(0.1f, 0);
+        wheel.StartCircle(4, 1, 0);
+        Step(20, 0.1f);
+        Assert.Equal((2, 1f), (completed, cells[1].color.a));
     }
 
     [Fact]
@@ -57,6 +62,9 @@ public class UiTests : EngineScene
         Assert.InRange(dial.transform.localEulerAngles.z, 1, linear * 0.7f);
         Step(100, 0.1f);
         Near(total % 360, dial.transform.localEulerAngles.z % 360);
+        dial.ItemIndex = 5;
+        Step(100, 0.1f);
+        Near(60 * 4 + 1, dial.transform.localEulerAngles.z % 360);
     }
 
     MutiCooldownUpdate MakeCooldown(bool withText, List<Text> labels)
@@ -101,7 +109,7 @@ public class UiTests : EngineScene
         Assert.Equal("00:00:00", text.text);
         Assert.Empty(done);
         cd.isPause = false;
-        cd.end_time = UtilTools.GetServerTime() - 1;
+        cd.stop_time = cd.end_time = UtilTools.GetServerTime() - 1;
         Step(3);
         Assert.Equal(new[] { (cd.gameObject, 7, "gift") }, done);
         Assert.True(cd.isPause);
@@ -129,6 +137,13 @@ public class UiTests : EngineScene
         Assert.Equal((1, newEnd), (actions, cd.end_time));
         Assert.Equal(new Color(1, 0, 0), text.color);
         Assert.Equal(Vector3.one, text.transform.localScale);
+
+        cd.isPause = false;
+        cd.end_time = UtilTools.GetServerTime() + 60;
+        cd.DoAction(cd.end_time - 90, 30);
+        Step(10, 0.25f);
+        Assert.Equal((2, (cd.gameObject, 7, "gift")), (actions, done.Last()));
+        Assert.Equal((new Color(1, 0, 0), Vector3.one), (text.color, text.transform.localScale));
     }
 
     [Fact]

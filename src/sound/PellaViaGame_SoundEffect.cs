@@ -39,6 +39,8 @@ namespace sound
         private static List<AudioSource> _listUnuseAudio = new List<AudioSource>();//创建可用的声音组件列表
 
         private static Dictionary<string, int> _dicCount = new Dictionary<string, int>();
+        // The pools are shared, so only the first instance to update in a frame counts them down.
+        private static int _updatedFrame = -1;
 
         private AudioSource toRecovery;
         private float autoDestroyTime;
@@ -135,10 +137,11 @@ namespace sound
 
         void Update()
         {
-            if (_listUsingAudio.Count == 0)
+            if (_listUsingAudio.Count == 0 || _updatedFrame == Time.frameCount)
             {
                 return;
             }
+            _updatedFrame = Time.frameCount;
 
             // The dictionary cannot be changed while it is enumerated, so removal waits until
             // after the loop.
@@ -146,7 +149,8 @@ namespace sound
             while (en.MoveNext())
             {
                 en.Current.Value.UpdateTime(Time.deltaTime);
-                if (en.Current.Value.lastTime <= 0)
+                // A looping source is held while it plays.
+                if (en.Current.Value.lastTime <= 0 && !(en.Current.Key.loop && en.Current.Key.isPlaying))
                 {
                     // Only the last expired source seen is kept, so at most one source is recycled
                     // per frame and the rest wait for later frames.
@@ -198,9 +202,8 @@ namespace sound
                         AssetManager.getInstance().minusAssetbundleRefCount(checkedPath, 1);
                         AudioClip audiCliptmp = (AudioClip) AssetManager.getInstance().getAsset(checkedPath, true);
 
-                        // Found by path when the load finishes, so the first in-use source with
-                        // that path gets the clip.
-                        AudioSource usingAudio = GetUsingAudio(checkedPath);
+                        // The source this call took gets the clip, if it is still held for it.
+                        AudioSource usingAudio = _listUsingAudio.ContainsKey(audi) && _listUsingAudio[audi] == autoTimeData ? audi : null;
                         if (usingAudio && audiCliptmp != null && _listUsingAudio[usingAudio].lastTime > 0)
                         {
                             // Clip length plus a 0.2 s margin, e.g. a 1.5 s clip keeps its source
@@ -270,6 +273,12 @@ namespace sound
             while (en.MoveNext())
             {
                 en.Current.Key.Stop();
+            }
+            // The sources on this object go with it, so they leave the shared pools.
+            foreach (AudioSource source in GetComponents<AudioSource>())
+            {
+                _listUsingAudio.Remove(source);
+                _listUnuseAudio.Remove(source);
             }
         }
 
