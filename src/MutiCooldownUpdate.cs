@@ -76,8 +76,8 @@ public class MutiCooldownUpdate : UnityEngine.MonoBehaviour {
             actPassTime += UnityEngine.Time.deltaTime;
             // This is the number of seconds the animation removes from the remaining time.
             int timeDiff = end_time - actEndTime;
-            // The action also ends once the count it shows reaches zero.
-            if (actPassTime >= actNeedTime || end_time - currentTime - (int)((actPassTime / actNeedTime) * timeDiff) <= 0) {
+            // The action also ends once the count it shows reaches zero, past limitTime over allTime.
+            if (actPassTime >= actNeedTime || end_time - currentTime - (int)((actPassTime / (actPassTime < limitTime ? actNeedTime : allTime)) * timeDiff) <= 0) {
                 end_time = actEndTime;
                 isDoAction = false;
                 lastTime = end_time - currentTime;

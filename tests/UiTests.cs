@@ -144,6 +144,15 @@ public class UiTests : EngineScene
         Step(10, 0.25f);
         Assert.Equal((2, (cd.gameObject, 7, "gift")), (actions, done.Last()));
         Assert.Equal((new Color(1, 0, 0), Vector3.one), (text.color, text.transform.localScale));
+
+        cd.isPause = false;
+        cd.limitTime = 2;
+        cd.allTime = 4;
+        cd.end_time = UtilTools.GetServerTime() + 3480;
+        cd.DoAction(cd.end_time - 6960, 20);
+        Step(9, 0.25f);
+        Assert.Equal((3, 4, (cd.gameObject, 7, "gift")), (actions, done.Count, done.Last()));
+        Assert.Equal((new Color(1, 0, 0), Vector3.one), (text.color, text.transform.localScale));
     }
 
     [Fact]
