@@ -76,7 +76,7 @@ public class MutiCooldownUpdate : UnityEngine.MonoBehaviour {
             actPassTime += UnityEngine.Time.deltaTime;
             // This is the number of seconds the animation removes from the remaining time.
             int timeDiff = end_time - actEndTime;
-            // The action also ends once the count it shows reaches zero, past limitTime over allTime.
+            // The action also ends once the count it shows reaches zero (measured over allTime once limitTime has passed).
             if (actPassTime >= actNeedTime || end_time - currentTime - (int)((actPassTime / (actPassTime < limitTime ? actNeedTime : allTime)) * timeDiff) <= 0) {
                 end_time = actEndTime;
                 isDoAction = false;
