@@ -3,7 +3,7 @@ using DG.Tweening; //DOTween插件的命名空间
 
 public class ITweenDial : MonoBehaviour
 {
-    private int num;
+    private int itemIndex;
     /// <summary>
     /// Setting this starts a spin right away, and each set starts another one.
     /// </summary>
@@ -11,12 +11,12 @@ public class ITweenDial : MonoBehaviour
     {
         set
         {
-            num = value;
+            itemIndex = value;
             StartRotate();
         }
         get
         {
-            return num;
+            return itemIndex;
         }
     }
     /// <summary>
