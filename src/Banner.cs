@@ -9,7 +9,7 @@ using AnyThinkAds.ThirdParty.MiniJSON;
 /// </summary>
 public class Banner
 {
-    static string mPlacementId_native_all = "";
+    static string mPlacementId_banner_all = "";
     static int screenWidth = 0;
     static int type = 4;
 
@@ -25,7 +25,7 @@ public class Banner
      */
     public static void initBanner(string codeId, int width)
     {
-        mPlacementId_native_all = codeId;
+        mPlacementId_banner_all = codeId;
         screenWidth = width;
     }
 
@@ -61,7 +61,7 @@ public class Banner
         dic.Add(ATBannerAdLoadingExtra.kATBannerAdLoadingExtraAdaptiveWidth, adaptiveWidth);
         dic.Add(ATBannerAdLoadingExtra.kATBannerAdLoadingExtraAdaptiveOrientation, ATBannerAdLoadingExtra.kATBannerAdLoadingExtraAdaptiveOrientationPortrait);
 
-        ATBannerAd.Instance.loadBannerAd(mPlacementId_native_all, dic);
+        ATBannerAd.Instance.loadBannerAd(mPlacementId_banner_all, dic);
     }
 
     /**
@@ -72,7 +72,7 @@ public class Banner
         // Cleared before showing, so isReady stays false until a new load succeeds; the game has
         // to reload for the next show.
         step = 0;//不可展示广告
-        ATBannerAd.Instance.showBannerAd(mPlacementId_native_all, ATBannerAdLoadingExtra.kATBannerAdShowingPisitionBottom);
+        ATBannerAd.Instance.showBannerAd(mPlacementId_banner_all, ATBannerAdLoadingExtra.kATBannerAdShowingPisitionBottom);
     }
 
     /**
@@ -83,7 +83,7 @@ public class Banner
         // The rect must match the width and height passed to loadBannerAd.
         step = 0;//不可展示广告
         ATRect rect = new ATRect(x, y, width, height, true);
-        ATBannerAd.Instance.showBannerAd(mPlacementId_native_all, rect);
+        ATBannerAd.Instance.showBannerAd(mPlacementId_banner_all, rect);
     }
 
     /**
@@ -91,7 +91,7 @@ public class Banner
      */
     public static void removeBannerAd()
     {
-        ATBannerAd.Instance.cleanBannerAd(mPlacementId_native_all);
+        ATBannerAd.Instance.cleanBannerAd(mPlacementId_banner_all);
     }
 
     /**
@@ -99,7 +99,7 @@ public class Banner
      */
     public static void hideBannerAd()
     {
-        ATBannerAd.Instance.hideBannerAd(mPlacementId_native_all);
+        ATBannerAd.Instance.hideBannerAd(mPlacementId_banner_all);
     }
 
     /**
@@ -108,7 +108,7 @@ public class Banner
     public static void reshowBannerAd()
     {
        // Takes no position, so the banner comes back where it was shown before hideBannerAd.
-       ATBannerAd.Instance.showBannerAd(mPlacementId_native_all);
+       ATBannerAd.Instance.showBannerAd(mPlacementId_banner_all);
     }
 
     /**
