@@ -126,17 +126,12 @@ public class GoldFishEffect : MonoBehaviour
         startPos = this.gameObject.transform.parent.InverseTransformPoint(startPos);
         endPos = this.gameObject.transform.parent.InverseTransformPoint(endPos);
 
-        Vector3 p0 = startPos;
-        Vector3 p1 = param1;
-        Vector3 p2 = param2;
-        Vector3 p3 = endPos;
-
         // param1 and param2 are read as points in this object's local space and turned into world
         // points.
-        p0 = transform.TransformPoint(startPos);
-        p1 = transform.TransformPoint(p1);
-        p2 = transform.TransformPoint(p2);
-        p3 = transform.TransformPoint(endPos);
+        Vector3 p0 = transform.TransformPoint(startPos);
+        Vector3 p1 = transform.TransformPoint(param1);
+        Vector3 p2 = transform.TransformPoint(param2);
+        Vector3 p3 = transform.TransformPoint(endPos);
 
         pathBezier = new PathBezier(p0, p1, p2, p3);
         V1 = startPos;
