@@ -239,7 +239,10 @@ namespace UnityEngine
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition { get; set; }
-        public Vector3 localEulerAngles { get; set; }
+        Vector3 eulerAngles;
+        // The engine keeps a rotation, so its angles read back in 0..360.
+        public Vector3 localEulerAngles { get => new Vector3(Wrap(eulerAngles.x), Wrap(eulerAngles.y), Wrap(eulerAngles.z)); set => eulerAngles = value; }
+        static float Wrap(float angle) => (angle % 360 + 360) % 360;
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }

@@ -63,8 +63,16 @@ public class UiTests : EngineScene
         Step(100, 0.1f);
         Near(total % 360, dial.transform.localEulerAngles.z % 360);
         dial.ItemIndex = 5;
-        Step(100, 0.1f);
-        Near(60 * 4 + 1, dial.transform.localEulerAngles.z % 360);
+        float turned = 0, last = dial.transform.localEulerAngles.z;
+        for (int i = 0; i < 100; i++)
+        {
+            Step(1, 0.1f);
+            float z = dial.transform.localEulerAngles.z;
+            turned += ((z - last) % 360 + 360) % 360;
+            last = z;
+        }
+        Near(60 * 4 + 1, last % 360);
+        Near(60 * 4 + 7 * 360 + 1 - total % 360, turned, 0.1f);
     }
 
     MutiCooldownUpdate MakeCooldown(bool withText, List<Text> labels)
